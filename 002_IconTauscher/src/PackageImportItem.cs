@@ -7,5 +7,5 @@ namespace IconTauscher
         PackageEntry Entry,
         string IconPath,
         string ShortcutPath,
-        LightSystemTarget Target);
+        LightSystemTarget? Target);
 }

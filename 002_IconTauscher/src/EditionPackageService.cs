@@ -56,14 +56,15 @@ internal static class EditionPackageService
         var items = new List<PackageImportItem>();
         foreach (var entry in manifest.Assignments)
         {
-            var bytes = new MemoryStream();
+            var buffer = new MemoryStream();
             using (var icon = (zip.GetEntry(entry.IconFile) ?? throw new InvalidDataException("Missing icon: " + entry.IconFile)).Open())
-                icon.CopyTo(bytes);
-            var hash = Hash(bytes.ToArray());
+                icon.CopyTo(buffer);
+            var bytes = buffer.ToArray();
+            var hash = Hash(bytes);
             if (!hash.Equals(entry.Sha256, StringComparison.OrdinalIgnoreCase))
                 throw new InvalidDataException("Checksum mismatch: " + entry.IconFile);
             var iconPath = Path.Combine(folder, hash + Path.GetExtension(entry.IconFile));
-            File.WriteAllBytes(iconPath, bytes.ToArray());
+            File.WriteAllBytes(iconPath, bytes);
             if (entry.Kind == "system" && targets.FirstOrDefault(t => t.Id.Equals(entry.Id, StringComparison.OrdinalIgnoreCase)) is { } target)
                 items.Add(new PackageImportItem(entry, iconPath, "", target));
             else if (entry.Kind == "shortcut" && Environment.ExpandEnvironmentVariables(entry.Locator) is var shortcut && File.Exists(shortcut))

@@ -54,12 +54,11 @@ static class Program
    // Separators are normalized and compared case-insensitively because archive entries may use
    // either slash or casing.
    var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase); foreach (var e in z.Entries) names.Add(e.FullName.Replace('\\','/'));
-   bool app = names.Contains("App/IconChanger2026Light.exe");
-   bool appHost = names.Contains("App/IconChanger2026Light.App.exe");
+   bool app = names.Contains("App/" + Product.Exe);
+   bool appHost = names.Contains("App/" + Product.AppHost);
    bool runtime = names.Contains("App/Runtime/dotnet.exe");
-   bool impl = names.Contains("App/" + Path.ChangeExtension("IconChanger2026Light.exe",".dll"));
-   bool wallpapers = true;
-   return app && appHost && runtime && impl && wallpapers;
+   bool impl = names.Contains("App/" + Path.ChangeExtension(Product.Exe,".dll"));
+   return app && appHost && runtime && impl;
   }} catch { return false; }
  }
 }
@@ -137,8 +136,7 @@ sealed class SetupForm : Form
    string start=startMenu.Checked?Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu),"Programs","Northwind Software",Product.Name+".lnk"):"";
    if(desktop.Checked)CreateShortcut(desk,exe);
    if(startMenu.Checked)CreateShortcut(start,exe);
-   string walls="";
-   WriteInstallInfo(target,desk,start,walls,portable.Checked);
+   WriteInstallInfo(target,desk,start,"",portable.Checked);
    // Portable copies leave no registry entry.
    if(!portable.Checked)RegisterUninstall(target,exe);
    MessageBox.Show(this,T("Die Installation wurde erfolgreich abgeschlossen.","Installation completed successfully."),Product.Name,MessageBoxButtons.OK,MessageBoxIcon.Information);

@@ -159,8 +159,8 @@ public partial class App : Application
                 var inspect = EditionPackageService.Inspect(package, targets);
                 // Passes only with edition "Light" and a single assignment mapped back to the
                 // recorded target.
-                Shutdown(inspect.Item1.Edition == "Light" && inspect.Item2.Count == 1
-                         && inspect.Item2[0].Target?.Id == targets[0].Id ? 0 : 1);
+                Shutdown(inspect.Manifest.Edition == "Light" && inspect.Items.Count == 1
+                         && inspect.Items[0].Target?.Id == targets[0].Id ? 0 : 1);
             }
             catch { Shutdown(1); }
             return;

@@ -43,7 +43,7 @@ internal static class EditionPackageService
     /// icon is extracted into the data folder under its hash; entries without a target here are
     /// skipped.
     /// </summary>
-    public static (PackageManifest, List<PackageImportItem>) Inspect(string path, IReadOnlyList<LightSystemTarget> targets)
+    public static (PackageManifest Manifest, List<PackageImportItem> Items) Inspect(string path, IReadOnlyList<LightSystemTarget> targets)
     {
         using var zip = ZipFile.OpenRead(path);
         PackageManifest manifest;

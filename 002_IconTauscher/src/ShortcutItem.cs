@@ -1,30 +1,4 @@
-using System.IO.Compression;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
-using System.Text.Json;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Interop;
 using System.Windows.Media;
-using Microsoft.Win32;
-using WpfMouseButton = System.Windows.Input.MouseButton;
-using DrawingPoint = System.Drawing.Point;
-using DrawingSize = System.Drawing.Size;
-using WpfPoint = System.Windows.Point;
-using WpfDataFormats = System.Windows.DataFormats;
-using WpfDragDrop = System.Windows.DragDrop;
-using WpfDragDropEffects = System.Windows.DragDropEffects;
-using WpfDragEventArgs = System.Windows.DragEventArgs;
-using WpfMouseEventArgs = System.Windows.Input.MouseEventArgs;
-using WpfFontFamily = System.Windows.Media.FontFamily;
-using WpfColor = System.Windows.Media.Color;
-using WpfBrush = System.Windows.Media.Brush;
-using WpfBrushes = System.Windows.Media.Brushes;
-using WpfSolidColorBrush = System.Windows.Media.SolidColorBrush;
-using WpfImageSource = System.Windows.Media.ImageSource;
-using Forms = System.Windows.Forms;
 
 namespace IconTauscher
 {
@@ -37,14 +11,14 @@ namespace IconTauscher
         public required string Name { get; init; }
         public required string Path { get; init; }
         public bool IsTaskbar { get; init; }
-        public string TargetPath { get; init; }
-        public string AppUserModelId { get; init; }
+        public string? TargetPath { get; init; }
+        public string? AppUserModelId { get; init; }
         /// <summary>
         /// This default hint is shown until DropHint is set.
         /// </summary>
         private string _dropHint = "Icon hier ablegen";
-        private WpfImageSource? _icon;
-        public WpfImageSource? Icon
+        private ImageSource? _icon;
+        public ImageSource? Icon
         {
             get => _icon;
             // Raises PropertyChanged on every set, even when the new value equals the old one.
